@@ -27,10 +27,10 @@ namespace FannCS
 			// Each run appends its own row, so every report ends up with 10 rows per problem after
 			// the header.
 			var loops = 10;
-			for (int i = 0; i < loops; i++) TrainNetXor(true);
-			for (int i = 0; i < loops; i++) TrainNetLogic(true);
-			for (int i = 0; i < loops; i++) TrainNetSinus(true);
-			for (int i = 0; i < loops; i++) TrainNetIris(true);
+			for (int i = 0; i < loops; i++) TrainNetXor(true).Dispose();
+			for (int i = 0; i < loops; i++) TrainNetLogic(true).Dispose();
+			for (int i = 0; i < loops; i++) TrainNetSinus(true).Dispose();
+			for (int i = 0; i < loops; i++) TrainNetIris(true).Dispose();
 
 			Console.WriteLine("-- KONEC --");
 			// The console stays open until a key is pressed.
@@ -68,7 +68,7 @@ namespace FannCS
 				net.ActivationSteepnessOutput = outputActSteepness;
 
 				// nainicializuj síť
-				TrainingData train = new TrainingData();
+				using TrainingData train = new TrainingData();
 				train.ReadTrainFromFile("train_xor.train");
 				// Weights are initialised from the loaded training data, so the data has to be
 				// read before this call.
@@ -145,7 +145,7 @@ namespace FannCS
 				net.ActivationSteepnessOutput = outputActSteepness;
 
 				// nainicializuj síť
-				TrainingData train = new TrainingData();
+				using TrainingData train = new TrainingData();
 				train.ReadTrainFromFile("train_logFcn.train");
 				net.InitWeights(train);
 
@@ -206,7 +206,7 @@ namespace FannCS
 				net.TrainingAlgorithm = trainMethod;
 
 				// nainicializuj síť
-				TrainingData train = new TrainingData();
+				using TrainingData train = new TrainingData();
 				train.ReadTrainFromFile("train_sinus.train");
 				net.InitWeights(train);
 
@@ -269,7 +269,7 @@ namespace FannCS
 				net.ActivationSteepnessOutput = outputActSteepness;
 
 				// nainicializuj síť
-				TrainingData train = new TrainingData();
+				using TrainingData train = new TrainingData();
 				train.ReadTrainFromFile("train_iris.train");
 				net.InitWeights(train);
 
@@ -302,18 +302,18 @@ namespace FannCS
 		}
 		private static void CleanCSV(string path)
 		{
-			// Only an existing report is reset and given a header. A missing file is created by
-			// the first appended row, and that file has no header.
+			// An existing report is reset and a missing one is created, so every report starts
+			// with the header.
 			if (File.Exists(path))
 			{
 				// The file is truncated first so the header becomes its only line, and each run
 				// then appends one row below it.
 				File.WriteAllText(path, string.Empty);
-				StringBuilder header = new StringBuilder();
-				var head = "Vrstvy;Vstupy;Skryte vrstvy;Vystupy;Neuronu celkem;Ucici koeficient;Pozadovana chyba;Epochy;Aktualni chyba;Cas";
-				header.AppendLine(head);
-				File.AppendAllText(path, header.ToString());
 			}
+			StringBuilder header = new StringBuilder();
+			var head = "Vrstvy;Vstupy;Skryte vrstvy;Vystupy;Neuronu celkem;Ucici koeficient;Pozadovana chyba;Epochy;Aktualni chyba;Cas";
+			header.AppendLine(head);
+			File.AppendAllText(path, header.ToString());
 		}
 	}
 }

@@ -44,12 +44,13 @@ namespace FANNCSharp
 		[DllImport(Lib)] public static extern uint fann_get_total_neurons(IntPtr ann);
 		[DllImport(Lib)] public static extern float fann_get_MSE(IntPtr ann);
 		[DllImport(Lib)] public static extern IntPtr fann_read_train_from_file(string filename);
+		[DllImport(Lib)] public static extern void fann_destroy_train(IntPtr train_data);
 	}
 }
 
 namespace FANNCSharp.Float
 {
-	public class TrainingData
+	public class TrainingData : IDisposable
 	{
 		internal IntPtr data;
 
@@ -61,6 +62,11 @@ namespace FANNCSharp.Float
 			{
 				throw new Exception("Cannot read training data from " + filename);
 			}
+		}
+
+		public void Dispose()
+		{
+			Fann.fann_destroy_train(data);
 		}
 	}
 

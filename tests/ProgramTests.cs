@@ -59,7 +59,7 @@ namespace FannCS.Tests
 		}
 
 		[Fact]
-		public void CleanCSVResetsAnExistingReportToItsHeaderAndCreatesNoOther()
+		public void CleanCSVResetsAnExistingReportAndCreatesAMissingOneWithItsHeader()
 		{
 			File.WriteAllText("report_xor.csv", "stale\n");
 
@@ -67,7 +67,7 @@ namespace FannCS.Tests
 			Call("CleanCSV", "report_iris.csv");
 
 			Assert.Equal(new[] { header }, File.ReadAllLines("report_xor.csv"));
-			Assert.False(File.Exists("report_iris.csv"));
+			Assert.Equal(new[] { header }, File.ReadAllLines("report_iris.csv"));
 		}
 
 		[Fact]
