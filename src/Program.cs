@@ -52,8 +52,6 @@ namespace FannCS
 
 			var learningRate = 0.7f;
 			var requiredError = 0.01f;
-			var iterations = 500000U;
-			var report = 100000U;
 
 			Stopwatch sw = new Stopwatch();
 			// vytvoř neuronovou síť podle zadaných parametrů
@@ -128,8 +126,6 @@ namespace FannCS
 
 			var learningRate = 0.7f;
 			var requiredError = 0.01f;
-			var iterations = 500000U;
-			var report = 100000U;
 
 			Stopwatch sw = new Stopwatch();
 			// vytvoř neuronovou síť podle zadaných parametrů
@@ -189,8 +185,6 @@ namespace FannCS
 
 			var learningRate = 0.7f;
 			var requiredError = 0.0000001f;
-			var iterations = 500000U;
-			var report = 100000U;
 
 			Stopwatch sw = new Stopwatch();
 			// vytvoř neuronovou síť podle zadaných parametrů
@@ -252,8 +246,6 @@ namespace FannCS
 
 			var learningRate = 0.7f;
 			var requiredError = 0.01f;
-			var iterations = 500000U;
-			var report = 100000U;
 
 			Stopwatch sw = new Stopwatch();
 			// vytvoř neuronovou síť podle zadaných parametrů
